@@ -187,7 +187,7 @@ public class KeyboardInput : MonoBehaviour {
 			notes[pitch-Values.lowNote].velocityF = velocity/127f;
 			notes[pitch-Values.lowNote].status = NoteStatus.Triggered;
 
-			parameterTracker.addNote(pitch,velocity);
+			noteOn(pitch,velocity);
 		}
 		for(int x = 0; x < offs.Count; x++){
 			int pitch = offs[x];

@@ -200,7 +200,9 @@ public class parameterTracker : MonoBehaviour {
 				lastPitches.RemoveAt(i);
 			}
 		}
-		currentKey = calculateCurrentKey();
+		// Before the first note keyCount is all 0, and a pick would be a random key that later
+		// notes then keep: currentKey stays -1 until there is a note to judge by.
+		if (lastPitches.Count > 0) currentKey = calculateCurrentKey();
 	}
 	//lets "currentVelocity" fall off over time since the last note
 	public static void updateCurrentVelocity()
@@ -563,7 +565,7 @@ public class parameterTracker : MonoBehaviour {
 		pitchSpread = tempPitchMax - tempPitchMin;
 	}
 
-	//can only be called after adding notes to pitchCount
+	//can only be called after adding notes to keyCount
 	public static int calculateCurrentKey() 
 	{
 		//get most common count(s)
@@ -613,7 +615,7 @@ public class parameterTracker : MonoBehaviour {
 		//create array detailing whether FIFTH above key exists
 		int[] sharedValues = new int[mostValues.Length];
 		for (int i = 0; i < mostValues.Length; i++) {
-			sharedValues[i] = pitchCount[i] + pitchCount[(i+7)%12];
+			sharedValues[i] = keyCount[mostValues[i]] + keyCount[(mostValues[i]+7)%12];
 		}
 
 		//do basically the same with this array
