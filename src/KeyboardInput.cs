@@ -7,7 +7,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Tracks live MIDI input. Callbacks only queue presses and releases in ons/offs, and Update
-/// applies them once per frame, so every key state change happens in frame order.
+/// applies them once per frame, so every key state change happens in frame order. The callbacks
+/// come on the MIDI input's thread, so both sides hold the lock on ons.
 /// </summary>
 public class KeyboardInput : MonoBehaviour {
 	private DateTime time;
@@ -81,7 +82,7 @@ public class KeyboardInput : MonoBehaviour {
 	private void NoteOn(NoteOnMessage msg){
 		recorder.NoteOn((int)msg.Pitch,msg.Velocity);
 		
-		ons.Add(new int[]{(int)msg.Pitch, msg.Velocity});
+		lock(ons) ons.Add(new int[]{(int)msg.Pitch, msg.Velocity});
 		velocities[(int)msg.Pitch] = msg.Velocity;
 		// Scales velocity to 0..1. For example, 64 becomes about 0.504.
 		float normVel = msg.Velocity/127f;
@@ -91,7 +92,7 @@ public class KeyboardInput : MonoBehaviour {
 	private void NoteOff(NoteOffMessage msg){
 		recorder.NoteOff((int)msg.Pitch);
 		
-		offs.Add((int)msg.Pitch);
+		lock(ons) offs.Add((int)msg.Pitch);
 		velocities[(int)msg.Pitch] = 0;
 	}
 
@@ -122,7 +123,7 @@ public class KeyboardInput : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		handleNotes();
+		lock(ons) handleNotes();
 		falloffVelocity();
 		handlePedal();
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine.UI;
 
@@ -67,23 +68,24 @@ public class SongPlayer : MonoBehaviour {
 	/// <summary>
 	/// First line: field 1 is the song length. Lines whose first field starts with "M" are skipped.
 	/// Every other line holds pitch, velocity, press, release, note-off and pedal in fields 1–6.
+	/// Times are written with a dot, whatever the system's locale.
 	/// </summary>
 	private void loadFile(string path){
 		notes = new List<RecordNote>();
 		bool metaData = true;
-		StreamReader reader = new StreamReader(path);
+		using StreamReader reader = new StreamReader(path);
 		while(reader.Peek() != -1){
 			var line = reader.ReadLine();
 			string[] entry = line.Split(new string[] {","}, System.StringSplitOptions.RemoveEmptyEntries);
 			if(metaData){
 				metaData = false;
-				songLength = float.Parse(entry[1]);
+				songLength = float.Parse(entry[1], CultureInfo.InvariantCulture);
 				continue;
 			}
 			if(entry[0].Substring(0,1).Equals("M")){
 				continue;
 			}
-			notes.Add(new RecordNote(int.Parse(entry[1]),int.Parse(entry[2]),float.Parse(entry[3]),float.Parse(entry[4]),float.Parse(entry[5]),bool.Parse(entry[6])));
+			notes.Add(new RecordNote(int.Parse(entry[1]),int.Parse(entry[2]),float.Parse(entry[3], CultureInfo.InvariantCulture),float.Parse(entry[4], CultureInfo.InvariantCulture),float.Parse(entry[5], CultureInfo.InvariantCulture),bool.Parse(entry[6])));
 			notes[notes.Count-1].drawMat = Instantiate(tempMat) as Material;
 			notes[notes.Count-1].drawMat.color = HSBColor.ToColor(Values.getHueFromPitch(notes[notes.Count-1].pitch),1f,1f);
 			// Caps how long a bar is drawn. For pitch 60 and velocity 100: -2.414 + 12.598 + 4.845
@@ -148,6 +150,8 @@ public class SongPlayer : MonoBehaviour {
 		}
 		if(playbackSpeed != 1){
 			debugText.text = playbackSpeed + " x";
+		} else {
+			debugText.text = string.Empty;
 		}
 
 		float height = camRectHeight;

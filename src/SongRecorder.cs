@@ -1,5 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Runtime.CompilerServices;
 using UnityEngine.UI;
 
 public class SongRecorder : MonoBehaviour {
@@ -45,9 +47,12 @@ public class SongRecorder : MonoBehaviour {
 		songNotes = new List<RecordNote> ();
 		pedalNotes = new List<RecordNote>();
 		noteIndicies = new int[127];
+		System.Array.Fill (noteIndicies, -1);
 	}
 	
-	// Update is called once per frame
+	// Update is called once per frame. NoteOn, NoteOff and PedalUp come on the MIDI input's thread,
+	// so all four are synchronized.
+	[MethodImpl(MethodImplOptions.Synchronized)]
 	void Update () {
 		if (Input.GetKeyDown (KeyCode.Escape) && songNotes.Count == 0) { // Should only be able to escape if not recording
 			KeyboardInput.input.Close ();
@@ -109,6 +114,7 @@ public class SongRecorder : MonoBehaviour {
 
 	}
 
+	[MethodImpl(MethodImplOptions.Synchronized)]
 	public void NoteOn(int pitch, int velocity) {
 		float pressTime = 0.0f;
 		pitchCounts [pitch % 12]++;
@@ -133,14 +139,18 @@ public class SongRecorder : MonoBehaviour {
 		}
 		songNotes.Add (new RecordNote (pitch, velocity, pressTime));
 		// This is the latest note for each pitch, so NoteOff closes the most recent press. It is
-		// valid only until songNotes is cleared.
+		// -1 when there is none, as after songNotes is cleared.
 		noteIndicies [pitch] = songNotes.Count - 1;
 
 		
 	}
 
+	[MethodImpl(MethodImplOptions.Synchronized)]
 	public void NoteOff(int pitch) {
 			// Note release
+		if (noteIndicies [pitch] == -1) { // pressed before the take began or went with a saved one
+			return;
+		}
 
 
 		System.DateTime curTime = System.DateTime.Now;
@@ -160,6 +170,7 @@ public class SongRecorder : MonoBehaviour {
 		pedalHeld = true;
 	}
 
+	[MethodImpl(MethodImplOptions.Synchronized)]
 	public void PedalUp() {
 		pedalHeld = false;
 		float curTime = (float)((System.DateTime.Now.Ticks - programStart) / 10000000.0) - startTime;
@@ -184,7 +195,7 @@ public class SongRecorder : MonoBehaviour {
 		System.IO.StreamWriter writer = new System.IO.StreamWriter (path);
 		// The save fires after idleTime of silence, so that tail is dropped: a 12.3 s take with
 		// idleTime 5 gives 7.3.
-		writer.WriteLine (System.DateTime.Now.Ticks + "," + (songLength - idleTime) );
+		writer.WriteLine (System.DateTime.Now.Ticks + "," + (songLength - idleTime).ToString (CultureInfo.InvariantCulture) );
 		int pitchsum = 0;
 		for (int i = 0; i < pitchCounts.Length; i++) {
 			pitchsum += pitchCounts [i];
@@ -196,18 +207,21 @@ public class SongRecorder : MonoBehaviour {
 		}
 		writer.Write ("META_pitch");
 		for (int i = 0; i < normPitchCounts.Length; i++) {
-			writer.Write (","+normPitchCounts[i]);
+			writer.Write (","+normPitchCounts[i].ToString (CultureInfo.InvariantCulture));
 		}
 		writer.WriteLine ();
 		for (int i = 0; i < songNotes.Count; i++) {
-			writer.WriteLine (i + "," + songNotes[i].pitch + "," + songNotes[i].velocity + "," + songNotes[i].pressTime + "," + songNotes[i].releaseTime + "," + songNotes[i].noteOffTime + "," + songNotes[i].pedal);
+			writer.WriteLine (i + "," + songNotes[i].pitch + "," + songNotes[i].velocity + "," + songNotes[i].pressTime.ToString (CultureInfo.InvariantCulture) + "," + songNotes[i].releaseTime.ToString (CultureInfo.InvariantCulture) + "," + songNotes[i].noteOffTime.ToString (CultureInfo.InvariantCulture) + "," + songNotes[i].pedal);
 		}
 		writer.Close (); writer.Dispose ();
 		Debug.Log ("Successfully saved file");
 		// Resetting here makes the next NoteOn restart the clock, and stops drawing and saving
-		// until then.
+		// until then. The next take counts its own pitches.
 		startTime = -1.0f;
 		songNotes.Clear ();
+		pedalNotes.Clear ();
+		System.Array.Fill (noteIndicies, -1);
+		pitchCounts = new int[12];
 	}
 
 	/// <summary>

@@ -198,6 +198,7 @@ public class parameterTracker : MonoBehaviour {
 				keyCount[(int)(current[0]+8)%12]--;
 				keyCount[(int)(current[0]+10)%12]--;
 				lastPitches.RemoveAt(i);
+				i--;
 			}
 		}
 		// Before the first note keyCount is all 0, and a pick would be a random key that later
@@ -238,7 +239,7 @@ public class parameterTracker : MonoBehaviour {
 		float[] tempTimeData = new float[2];
 		for (int i = 0; i < lastTimes.Count; i++) {
 			//cull out old items
-			if (Time.time - lastTimes[i][1] > cullTime) {
+			while (i < lastTimes.Count && Time.time - lastTimes[i][1] > cullTime) {
 				//enough time has passed: count it as old
 				lastTimes.RemoveAt(i);
 			}
@@ -273,7 +274,7 @@ public class parameterTracker : MonoBehaviour {
 		float[] tempTimeData = new float[2];
 		for (int i = 0; i < lastTimes.Count; i++) {
 			//cull out old items
-			if (Time.time - lastTimes[i][1] > cullTime) {
+			while (i < lastTimes.Count && Time.time - lastTimes[i][1] > cullTime) {
 				lastTimes.RemoveAt(i);
 			}
 
@@ -304,7 +305,7 @@ public class parameterTracker : MonoBehaviour {
 		float[] tempVeloData = new float[2];
 		for (int i = 0; i < lastVelocities.Count; i++) {
 			//cull out old items
-			if (Time.time - lastVelocities[i][1] > cullTime) {
+			while (i < lastVelocities.Count && Time.time - lastVelocities[i][1] > cullTime) {
 				//enough time has passed: count it as old
 				lastVelocities.RemoveAt(i);
 			}
@@ -376,7 +377,7 @@ public class parameterTracker : MonoBehaviour {
 		float[] tempVeloData = new float[2];
 		for (int i = 0; i < lastVelocities.Count; i++) {
 			//cull out old items
-			if (Time.time - lastVelocities[i][1] > cullTime) {
+			while (i < lastVelocities.Count && Time.time - lastVelocities[i][1] > cullTime) {
 				//enough time has passed: count it as old
 				lastVelocities.RemoveAt(i);
 			}
@@ -462,7 +463,7 @@ public class parameterTracker : MonoBehaviour {
 		float[] tempPitchData = new float[2];
 		for (int i = 0; i < lastPitchPos.Count; i++) {
 			//cull out old items
-			if (Time.time - lastPitchPos[i][1] > cullTime) {
+			while (i < lastPitchPos.Count && Time.time - lastPitchPos[i][1] > cullTime) {
 				//enough time has passed: count it as old
 				lastPitchPos.RemoveAt(i);
 			}
@@ -524,7 +525,7 @@ public class parameterTracker : MonoBehaviour {
 		float[] tempPitchData = new float[2];
 		for (int i = 0; i < lastPitchPos.Count; i++) {
 			//cull out old items
-			if (Time.time - lastPitchPos[i][1] > cullTime) {
+			while (i < lastPitchPos.Count && Time.time - lastPitchPos[i][1] > cullTime) {
 				//enough time has passed: count it as old
 				lastPitchPos.RemoveAt(i);
 			}
@@ -537,6 +538,11 @@ public class parameterTracker : MonoBehaviour {
 			pitchSum += tempPitchData[0];
 		}
 		pitchAverage = pitchSum / totalWeight;
+		if (lastPitchPos.Count == 0) {
+			pitchSpread = -1;
+			pitchAverage = -1;
+			return;
+		}
 
 		//finally, update spread
 		float[] tempPitchSpread = new float[2];

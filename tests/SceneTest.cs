@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,6 +17,7 @@ using Xunit;
 /// </summary>
 public abstract class SceneTest : IDisposable {
 	readonly TextWriter console = Console.Out;
+	readonly CultureInfo culture = CultureInfo.CurrentCulture;
 	protected StringWriter output = new StringWriter();
 	protected GameObject piano;
 	float time;
@@ -84,5 +86,6 @@ public abstract class SceneTest : IDisposable {
 
 	public void Dispose(){
 		Console.SetOut(console);
+		CultureInfo.CurrentCulture = culture;
 	}
 }

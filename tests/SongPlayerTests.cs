@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,6 +13,7 @@ public class SongPlayerTests : SceneTest {
 	public void PlaybackSendsEachNoteInTimeOrder(){
 		if(Fresh())
 			return;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // the song's times are written 0.5, not 0,5
 		Load("play");
 		Seconds(2.5f);
 		Assert.Empty(MidiOut());

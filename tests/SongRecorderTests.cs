@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -13,6 +14,7 @@ public class SongRecorderTests : SceneTest {
 		Values.songFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 		SongRecorder recorder = piano.GetComponent<SongRecorder>();
 
+		Type("off 62"); // held from before the scene
 		Type("cc 64 127", "on 60 100");
 		Thread.Sleep(30);
 		Type("off 60");
@@ -46,6 +48,18 @@ public class SongRecorderTests : SceneTest {
 		Assert.True(float.Parse(lines[3][5]) > float.Parse(lines[3][4]));
 		Assert.True(float.Parse(lines[4][3]) > float.Parse(lines[3][5]));
 		Assert.Equal(new[]{ "2", "64", "90", lines[4][4], "False" }, new[]{ lines[4][0], lines[4][1], lines[4][2], lines[4][5], lines[4][6] });
+
+		Directory.Delete(Values.songFolder, true);
+		Values.songFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // writes 0.5 as 0,5
+		Type("on 67 80"); // a second take counts only its own pitches
+		Thread.Sleep(30);
+		Type("off 67");
+		Seconds(recorder.idleTime + 0.5f);
+		lines = Array.ConvertAll(File.ReadAllLines(Directory.GetFiles(Values.songFolder, "*.txt", SearchOption.AllDirectories)[0]), l => l.Split(','));
+		Assert.Equal(2, lines[0].Length);
+		Assert.Equal("META_pitch,0,0,0,0,0,0,0,1,0,0,0,0", string.Join(",", lines[1]));
+		Assert.Equal(7, lines[2].Length);
 
 		Type("Escape");
 		Assert.False(Application.isPlaying);
