@@ -77,7 +77,7 @@ public class SongRecorder : MonoBehaviour {
 			// of 20 over a 10 s take gives 2 units per second.
 			float ratio = editedHeight / songLength; // find ratio of distance : seconds
 			float starty = editedHeight / 2.0f; // should start here in the world (ish)
-			float stepSize = editedWidth / ((float)(Values.highNote - Values.lowNote + 1));
+			float stepSize = editedWidth / (Values.highNote - Values.lowNote + 1);
 			float startx = -editedWidth / 2.0f; // should start here in our world
 	
 			for (int i = 0; i < songNotes.Count; i++) {
@@ -86,7 +86,7 @@ public class SongRecorder : MonoBehaviour {
 				if (!songNotes [i].finished) {
 					songNotes [i].noteOffTime = songLength;
 				}
-				float finalx = (float)(songNotes [i].pitch - Values.lowNote) / (float)(Values.highNote - Values.lowNote + 1);
+				float finalx = (float)(songNotes [i].pitch - Values.lowNote) / (Values.highNote - Values.lowNote + 1);
 				finalx = startx + (editedWidth * finalx);
 				// Time runs downward from the top edge, so later notes sit lower.
 				float starttime = starty - (ratio * songNotes[i].pressTime);
@@ -203,7 +203,7 @@ public class SongRecorder : MonoBehaviour {
 		float[] normPitchCounts = new float[pitchCounts.Length];
 		for (int i = 0; i < pitchCounts.Length; i++) {
 			// The fractions sum to 1. Three C presses out of 12 give 0.25.
-			normPitchCounts[i] = (float)pitchCounts [i] / (float)pitchsum;
+			normPitchCounts[i] = (float)pitchCounts [i] / pitchsum;
 		}
 		writer.Write ("META_pitch");
 		for (int i = 0; i < normPitchCounts.Length; i++) {
