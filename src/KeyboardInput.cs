@@ -239,7 +239,7 @@ public class KeyboardInput : MonoBehaviour {
 	}
 
 	private void falloffVelocity(){
-		for(int i = 21; i < 110; i++){
+		for(int i = Values.lowNote; i < 110; i++){
 			if(velocitiesRT[i] != 0){
 				// Fades linearly from 1 to 0 over 5 s after velocityTimes. For example, 2 s later
 				// the value is 0.6. Once it reaches 0 it is skipped until set again.

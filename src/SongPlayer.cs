@@ -222,7 +222,7 @@ public class SongPlayer : MonoBehaviour {
 			float x = minX + width*t;
 			// offsetY - densityX × displayedTime is -height/2, so the keys sit on the bottom edge
 			// where playbackTime is drawn.
-			Matrix4x4 keyTrans = Matrix4x4.TRS(new Vector3(x,offsetY-densityX*displayedTime + keyHeight/2f, 0f), Quaternion.Euler(0f,0f,0f), new Vector3(0.39370078f,keyHeight,1f));
+			Matrix4x4 keyTrans = Matrix4x4.TRS(new Vector3(x,offsetY-densityX*displayedTime + keyHeight/2f, 0f), Quaternion.identity, new Vector3(0.39370078f,keyHeight,1f));
 			if(indicies[i] == -1){
 				keyMats[i-Values.lowNote].SetColor("_Color",Values.isWhite(i)?Color.white:Color.black);
 				Graphics.DrawMesh(keyMesh, keyTrans, keyMats[i-Values.lowNote], 0);

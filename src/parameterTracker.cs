@@ -245,9 +245,9 @@ public class parameterTracker : MonoBehaviour {
 			}
 			if (i == lastTimes.Count) break; //in case something was culled out this set
 			lastTimes[i].CopyTo(tempTimeData, 0);
-			// Weight falls linearly from 1 for a brand-new entry to 0 at 5 s old, so a 2 s old gap
-			// weighs .6. The 5 is written separately from cullTime.
-			float weight = 1 - ((Time.time - tempTimeData[1]) / 5);
+			// Weight falls linearly from 1 for a brand-new entry to 0 once it is cullTime old, so a 2 s old
+			// gap weighs .6.
+			float weight = 1 - ((Time.time - tempTimeData[1]) / cullTime);
 			tempTimeData[0] = tempTimeData[0] * weight;
 			totalWeight += weight;
 			timeSum += tempTimeData[0];
@@ -282,7 +282,7 @@ public class parameterTracker : MonoBehaviour {
 			// culled.
 			if (i == lastTimes.Count) break; //in case something was culled out this set
 			lastTimes[i].CopyTo(tempTimeData, 0);
-			float weight = 1 - ((Time.time - tempTimeData[1]) / 5);
+			float weight = 1 - ((Time.time - tempTimeData[1]) / cullTime);
 			tempTimeData[0] = tempTimeData[0] * weight;
 			totalWeight += weight;
 			timeSum += tempTimeData[0];
@@ -312,7 +312,7 @@ public class parameterTracker : MonoBehaviour {
 
 			if (i == lastVelocities.Count) break; //in case something was culled out this set
 			lastVelocities[i].CopyTo(tempVeloData, 0);
-			float weight = 1 - ((Time.time - tempVeloData[1]) / 5);
+			float weight = 1 - ((Time.time - tempVeloData[1]) / cullTime);
 			tempVeloData[0] = tempVeloData[0] * weight;
 			totalWeight += weight;
 			velocitySum += tempVeloData[0];
@@ -384,7 +384,7 @@ public class parameterTracker : MonoBehaviour {
 
 			if (i == lastVelocities.Count) break; //in case something was culled out this set
 			lastVelocities[i].CopyTo(tempVeloData, 0);
-			float weight = 1 - ((Time.time - tempVeloData[1]) / 5);
+			float weight = 1 - ((Time.time - tempVeloData[1]) / cullTime);
 			tempVeloData[0] = tempVeloData[0] * weight;
 			totalWeight += weight;
 			velocitySum += tempVeloData[0];
@@ -470,7 +470,7 @@ public class parameterTracker : MonoBehaviour {
 
 			if (i == lastPitchPos.Count) break; //in case something was culled out this set
 			lastPitchPos[i].CopyTo(tempPitchData, 0);
-			float weight = 1 - ((Time.time - tempPitchData[1]) / 5);
+			float weight = 1 - ((Time.time - tempPitchData[1]) / cullTime);
 			tempPitchData[0] = tempPitchData[0] * weight;
 			totalWeight += weight;
 			pitchSum += tempPitchData[0];
@@ -532,7 +532,7 @@ public class parameterTracker : MonoBehaviour {
 
 			if (i == lastPitchPos.Count) break; //in case something was culled out this set
 			lastPitchPos[i].CopyTo(tempPitchData, 0);
-			float weight = 1 - ((Time.time - tempPitchData[1]) / 5);
+			float weight = 1 - ((Time.time - tempPitchData[1]) / cullTime);
 			tempPitchData[0] = tempPitchData[0] * weight;
 			totalWeight += weight;
 			pitchSum += tempPitchData[0];
