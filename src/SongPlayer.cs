@@ -156,7 +156,7 @@ public class SongPlayer : MonoBehaviour {
 
 		float height = camRectHeight;
 		float width = camRectWidth;
-		float densityX = height/displayedTime;
+		float densityY = height/displayedTime;
 		float offsetY = height/2f;
 		float cellW = width/(Values.highNote-Values.lowNote+1);
 		float minX = -width/2f;
@@ -220,9 +220,9 @@ public class SongPlayer : MonoBehaviour {
 		for(int i = Values.lowNote; i <= Values.highNote; i++){
 			float t = ((float)i-Values.lowNote)/(Values.highNote-Values.lowNote+1);
 			float x = minX + width*t;
-			// offsetY - densityX × displayedTime is -height/2, so the keys sit on the bottom edge
+			// offsetY - densityY × displayedTime is -height/2, so the keys sit on the bottom edge
 			// where playbackTime is drawn.
-			Matrix4x4 keyTrans = Matrix4x4.TRS(new Vector3(x,offsetY-densityX*displayedTime + keyHeight/2f, 0f), Quaternion.identity, new Vector3(0.39370078f,keyHeight,1f));
+			Matrix4x4 keyTrans = Matrix4x4.TRS(new Vector3(x,offsetY-densityY*displayedTime + keyHeight/2f, 0f), Quaternion.identity, new Vector3(0.39370078f,keyHeight,1f));
 			if(indicies[i] == -1){
 				keyMats[i-Values.lowNote].SetColor("_Color",Values.isWhite(i)?Color.white:Color.black);
 				Graphics.DrawMesh(keyMesh, keyTrans, keyMats[i-Values.lowNote], 0);
