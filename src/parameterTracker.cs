@@ -245,8 +245,8 @@ public class parameterTracker : MonoBehaviour {
 			}
 			if (i == lastTimes.Count) break; //in case something was culled out this set
 			lastTimes[i].CopyTo(tempTimeData, 0);
-			// Weight falls linearly from 1 for a brand-new entry to 0 once it is cullTime old, so a 2 s old
-			// gap weighs .6.
+			// Weight falls linearly from 1 for a brand-new entry to 0 once it is cullTime
+			// old, so a 2 s old gap weighs .6.
 			float weight = 1 - ((Time.time - tempTimeData[1]) / cullTime);
 			tempTimeData[0] = tempTimeData[0] * weight;
 			totalWeight += weight;
